@@ -12,12 +12,18 @@ namespace SsAddin {
         }
     }
 
+    public delegate void ClipboardChangedHandler(object sender, ClipboardChangedEventArgs e);
+
     public partial class ContactClipboard {
         /// <summary>
         /// Single shared clipboard; ResetInstance drops it so the next Instance call builds a fresh
         /// empty one.
         /// </summary>
         private static ContactClipboard instance = null;
+
+        public List<AbTreeNodeProperty> SelectedItems {
+            get; private set;
+        }
 
         public bool IsCutting {
             get; set;

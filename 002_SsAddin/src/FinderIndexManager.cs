@@ -15,6 +15,8 @@ namespace SsAddin {
         }
     }
 
+    internal delegate void FindingNodeChangeEventHandler(object sender, FindingNodeChangeEventArgs e);
+
     /// <summary>
     /// Walks the tree depth first from the clicked node, one member at a time, and stops after
     /// wrapping back to the starting member.

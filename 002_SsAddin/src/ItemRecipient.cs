@@ -16,6 +16,10 @@ namespace SsAddin {
             TextPosition    = 0;
         }
 
+        public AbTreeNodeProperty Property {
+            get; set;
+        }
+
         public int TextPosition {         // 受信者メール/テキスト欄での受信者名のPos
             get; set;
         }

@@ -15,6 +15,7 @@ namespace SsAddin {
     /// </remarks>
     public abstract partial class ListViewWrapper {
         protected ListView ListView;                          // ラップするリストビュー
+        protected BizLogic Logic;
         public TreeNode Node { get; protected set; }
         
         private int UpdatingCount;

@@ -77,8 +77,8 @@ namespace Seal.STranslator
 		}
 
 		/// <summary>
-		/// Merges another file into the tables; returns false even on success, and parse or load
-		/// errors propagate to the caller.
+		/// Merges another file into the tables; returns true on success, and parse or load errors
+		/// propagate to the caller.
 		/// </summary>
 		public bool Include(string filename)
 		{
@@ -97,6 +97,7 @@ namespace Seal.STranslator
 					this.General = this.Groups["General"];
 				}
 				this.CurrentGroup = null;
+				ret = true;
 			}
 			catch
 			{
@@ -109,7 +110,7 @@ namespace Seal.STranslator
 
 		/// <summary>
 		/// Merges an XML string into the tables; unlike Include, errors are swallowed and the
-		/// result is always false.
+		/// result is false.
 		/// </summary>
 		public bool Append(string xml)
 		{
@@ -128,6 +129,7 @@ namespace Seal.STranslator
 					this.General = this.Groups["General"];
 				}
 				this.CurrentGroup = null;
+				ret = true;
 			}
 			catch
 			{
@@ -175,6 +177,7 @@ namespace Seal.STranslator
 					this.General = this.Groups["General"];
 				}
 				this.CurrentGroup = null;
+				ret = true;
 			}
 			catch
 			{

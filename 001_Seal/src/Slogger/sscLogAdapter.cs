@@ -99,7 +99,7 @@ namespace Seal.Slogger
 			{
 				state_open = true;
 				// open() returning false leaves ret false and exits before locking.
-				if (ret != open())
+				if (open() == false)
 				{
 					return ret;
 				}

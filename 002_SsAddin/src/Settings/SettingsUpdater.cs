@@ -24,6 +24,7 @@ namespace SsAddin.Settings
         private int ProcessedVolume;
 
         GlobalSettings GSettings;
+        BizLogic Logic;
         SscLogger Logger;
 
         Stopwatch Timer;
