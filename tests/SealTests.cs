@@ -36,6 +36,19 @@ public class LogTests
 		Assert.All(lines, l => Assert.Matches(@"^\d{4}/\d\d/\d\d [\d:.]+ LOGLEVEL_ALWAYS SealTests::LimitLogFile_\w+\(\d+\) message \d\d$", l));
 		Assert.Equal(Enumerable.Range(30 - lines.Length, lines.Length), lines.Select(l => int.Parse(l.Substring(l.Length - 2))));
 		Assert.InRange(lines.Length, 2, 29);
+
+		// A failed copy at the trim (a full disk) keeps the log and its writer.
+		string full = Path.Combine(Dir, "full.log");
+		var kept = new SscLimitLogFileAdapter(full, 100, 10000);
+		kept.open();
+		System.Diagnostics.Process.Start("ln", $"-s /dev/full {full}.tmp").WaitForExit();
+		for (int i = 0; i < 150; i++)
+		{
+			kept.put($"message {i:00}");
+		}
+		Assert.True(kept.put("after"));
+		kept.close();
+		Assert.Equal(151, File.ReadAllLines(full).Length);
 	}
 
 	[Fact]
@@ -49,6 +62,11 @@ public class LogTests
 		Assert.Equal(File.ReadAllLines(file).Last(), log.lastLine());
 		Assert.Equal(log.lastLine(), new SscKeepLastLimitLogFileAdapter(file, 1000, 2000).lastLine());
 		Assert.Null(new SscKeepLastLimitLogFileAdapter(Path.Combine(Dir, "none.log"), 1000, 2000).lastLine());
+
+		long top = -1;
+		Assert.True(log.tail_lines(2, null, -1, ref top));
+		Assert.EndsWith("second", log.lastLine());
+		Assert.EndsWith("second", new SscKeepLastLimitLogFileAdapter(file, 1000, 2000).lastLine());
 	}
 
 	[Fact]
@@ -67,10 +85,15 @@ public class LogTests
 		long top = -1;
 		Assert.True(log.tail_lines(3, cache, -1, ref top));
 		Assert.False(log.opened());
-		Assert.EndsWith("line 4", cache[0]);
-		Assert.EndsWith("line 5", cache[1]);
+		Assert.EndsWith("line 3", cache[0]);
+		Assert.EndsWith("line 5", cache[2]);
 		Assert.Equal(File.ReadAllText(file).IndexOf(cache[0]), top);
 		Assert.Equal(5, log.getLineCount());
+
+		cache.Clear();
+		Assert.True(log.tail_lines(10, cache, -1, ref top));
+		Assert.EndsWith("line 1", cache[0]);
+		Assert.Equal(0, top);
 
 		Assert.False(new SscLogFileAdapter(Path.Combine(Dir, "missing", "x.log")).tail_lines(3, cache, -1, ref top));
 	}

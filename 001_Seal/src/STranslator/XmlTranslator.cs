@@ -468,7 +468,7 @@ namespace Seal.STranslator
 		{
 			child.Text = this.tr(child.Text);
 			child.ToolTipText = this.tr(child.ToolTipText);
-			System.Windows.Forms.ToolStripMenuItem parentMenu = child as System.Windows.Forms.ToolStripMenuItem;
+			System.Windows.Forms.ToolStripDropDownItem parentMenu = child as System.Windows.Forms.ToolStripDropDownItem;
 			if (parentMenu != null && parentMenu.HasDropDownItems)
 			{
 				foreach (System.Windows.Forms.ToolStripItem child2 in parentMenu.DropDownItems)
@@ -545,7 +545,7 @@ namespace Seal.STranslator
 			{
 				foreach (System.Windows.Forms.ToolStripItem child in items)
 				{
-					this.tr_ToolStripItem(child);
+					this.tr_ToolStripMenuItem(child);
 				}
 			}
 		}
@@ -585,7 +585,9 @@ namespace Seal.STranslator
 		{
 			ctl.Text = this.tr(ctl.Text);
 			// Items are translated into a separate list first because the collection cannot be
-			// modified while enumerating; non-string items throw InvalidCastException.
+			// modified while enumerating; non-string items throw InvalidCastException. The selection
+			// is put back after the items are replaced.
+			int selected = ctl.SelectedIndex;
 			List<string> items = new List<string>();
 			foreach(string str in ctl.Items)
 			{
@@ -597,6 +599,7 @@ namespace Seal.STranslator
 			{
 				ctl.Items.Add(item);
 			}
+			ctl.SelectedIndex = selected;
 		}
 
 		public void tr_GroupBox(System.Windows.Forms.GroupBox ctl)

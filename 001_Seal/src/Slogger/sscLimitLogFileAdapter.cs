@@ -82,10 +82,13 @@ namespace Seal.Slogger
 							}
 						}
 					}
-					// The original is replaced only after the copy completes; a failure here is
+					// The original is replaced only after the copy succeeds; a failure here is
 					// caught below and leaves Writer closed.
-					File.Delete(Filename);
-					File.Move(new_filename, Filename);
+					if (ret)
+					{
+						File.Delete(Filename);
+						File.Move(new_filename, Filename);
+					}
 
 					Writer = new StreamWriter(Filename, true, Utf8Encoder);
 				}

@@ -86,7 +86,7 @@ namespace Seal.Slogger
 		}
 
 		/// <summary>
-		/// Reads about the last lines lines ending at offset (negative means end of file) into
+		/// Reads the last lines lines ending at offset (negative means end of file) into
 		/// cache and returns their start in top_offset; opens and closes the log itself when it was
 		/// not open.
 		/// </summary>
@@ -107,7 +107,7 @@ namespace Seal.Slogger
 
 			try
 			{
-				if (wait("Waiting to read") != false)
+				if (Locker.WaitOne() != false)
 				{
 					try
 					{
@@ -124,7 +124,7 @@ namespace Seal.Slogger
 							long start_offset = search_offset(fs, lines, offset);
 
 							//read data
-							if (0 <= offset)
+							if (0 <= start_offset)
 							{
 								ret = read_lines(fs, start_offset, offset, cache);
 								if (ret)
@@ -159,8 +159,9 @@ namespace Seal.Slogger
 		}
 
 		/// <summary>
-		/// Scans backward in 8192-byte blocks counting LF bytes; returns the byte after the
-		/// lines-th LF from the end, or -1 if fewer are found.
+		/// Scans backward in 8192-byte blocks counting LF bytes, except one that ends the range;
+		/// returns the byte after the lines-th LF from the end, 0 if fewer are found, or -1 on an
+		/// error or an empty range.
 		/// </summary>
 		private long search_offset(FileStream fs, int lines, long offset)
 		{
@@ -194,7 +195,7 @@ namespace Seal.Slogger
 
 					for (int j = read_size - 1; 0 <= j; j--)
 					{
-						if (buffer[j] == 0x0a)
+						if (buffer[j] == 0x0a && pos + j != offset - 1)
 						{
 							if (++count == lines)
 							{
@@ -211,6 +212,10 @@ namespace Seal.Slogger
 				if (0 < start_pos)
 				{
 					new_offset = pos + start_pos;
+				}
+				else if (pos == 0)
+				{
+					new_offset = 0;
 				}
 			}
 			catch (Exception e)
